@@ -56,6 +56,7 @@ public class drunkVision : MonoBehaviour
         if (routine != null)
         {
             StopCoroutine(routine);
+            routine = null;
             // Focus goes back to 3 and the effect is switched off whether or not a routine was
             // running.
             volume.sharedProfile.GetSetting<DepthOfField>().focusDistance.Override(3);

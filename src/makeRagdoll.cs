@@ -267,9 +267,8 @@ public class makeRagdoll : MonoBehaviour
 
 	public bool foundAnimator()
 	{
-		// With && binding tighter than ||, this reads as (anim && no controller) || no avatar; a
-		// null anim still reaches anim.avatar.
-		if(anim && anim.runtimeAnimatorController==null || anim.avatar == null)
+		// False when there is no animator yet, or it lacks a controller or an avatar.
+		if(!anim || anim.runtimeAnimatorController==null || anim.avatar == null)
 		{
 			return false;
 		}

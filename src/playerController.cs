@@ -393,7 +393,7 @@ public class playerController : MonoBehaviour
             }
             else if(collision.gameObject.GetComponent<soundObject>())
             {
-                if(collision.gameObject.GetComponent<soundObject>().type==soundObjectType.garbage)
+                if(collision.gameObject.GetComponent<soundObject>().type==soundObject.objectType.Garbage)
                 {
                     enableRagdoll("garbage");  
                 }
