@@ -122,7 +122,7 @@ public class Level
 
         garbage = Solid(Make("Garbage Bin", new Vector3(-2.5f, 0.5f, 3), "damage"), Vector3.one);
         garbage.gameObject.AddComponent<soundObject>().type = soundObject.objectType.Garbage;
-        water = Zone("Hydrant", new Vector3(3.5f, 1, 1), new Vector3(1, 2, 1), "water");
+        water = Zone("Hydrant", new Vector3(3.5f, 1, 0), new Vector3(1, 2, 1), "water");
         outOfBounds = Zone("Out Of Bounds", new Vector3(-6, 1, 10), new Vector3(2, 4, 40), "damage");
 
         GameObject carObject = Make("Car", new Vector3(-10, 0.75f, 7), "damage");
@@ -135,7 +135,7 @@ public class Level
         carZone = Zone("Car Trigger", new Vector3(0, 1, 4.5f), new Vector3(10, 2, 1));
         carZone.gameObject.AddComponent<carTrigger>().target = car;
 
-        GameObject rider = Make("Cyclist", new Vector3(8, 0, 13), "damage");
+        GameObject rider = Make("Cyclist", new Vector3(8, 0, 12), "damage");
         Skeleton(rider);
         rider.transform.rotation = Quaternion.LookRotation(new Vector3(-1, 0, 0));
         rider.AddComponent<Rigidbody>();
@@ -152,12 +152,12 @@ public class Level
         crates = new Rigidbody[2];
         for (int i = 0; i < crates.Length; i++)
         {
-            GameObject crate = Make("Crate " + i, new Vector3(-3.5f, 0.5f, 15 + i));
+            GameObject crate = Make("Crate " + i, new Vector3(-4, 0.5f, 4 + i));
             Box(crate, Vector3.one);
             crates[i] = crate.AddComponent<Rigidbody>();
             crates[i].isKinematic = true;
         }
-        pushZone = Zone("Push Trigger", new Vector3(0, 1, 14), new Vector3(10, 2, 1));
+        pushZone = Zone("Push Trigger", new Vector3(0, 1, 3.2f), new Vector3(10, 2, 1));
         push = pushZone.gameObject.AddComponent<activateRigidbody>();
         push.bodies = crates;
         push.force = 4;
