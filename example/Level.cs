@@ -228,6 +228,12 @@ public class Level
         }
     }
 
+    /// <summary>The rigidbody that the ragdoll gave the player's bone.</summary>
+    public Rigidbody Bone(HumanBodyBones bone)
+    {
+        return anim.GetBoneTransform(bone).GetComponent<Rigidbody>();
+    }
+
     public void Run(float seconds)
     {
         for (float t = PlayerLoop.frameTime / 2; t < seconds; t += PlayerLoop.frameTime)

@@ -68,7 +68,7 @@ void Dies(Func<string> what)
 
 string Positions() => $"car {level.car.transform.position}, cyclist {level.cyclist.transform.position}, crate {level.crates[0].transform.position}; bone collisions {BoneCollisions()}";
 
-string BoneCollisions() => level.anim.GetBoneTransform(HumanBodyBones.Hips).GetComponent<Rigidbody>().detectCollisions ? "on" : "off";
+string BoneCollisions() => level.Bone(HumanBodyBones.Hips).detectCollisions ? "on" : "off";
 
 level.Run(0.5f);
 Report($"level loaded: a ragdoll on each skeleton ({level.player.GetComponentsInChildren<CharacterJoint>().Length} joints on the player), decal {(level.decal ? "present" : "gone")}, fire {(level.fire.fireParticleSystem.isPlaying ? "burning" : "out")}");
@@ -83,7 +83,7 @@ Physics.ParticleHit(level.hose, level.fire.GetComponent<Collider>());
 Console.WriteLine($"the hose's particles hit the fire: fire {(level.fire.fireParticleSystem.isPlaying ? "burning" : "out")}");
 
 Hold(1, 0);
-Dies(() => $"walked into the hydrant: hips pushed away at {level.anim.GetBoneTransform(HumanBodyBones.Hips).GetComponent<Rigidbody>().velocity}");
+Dies(() => $"walked into the hydrant: hips pushed away at {level.Bone(HumanBodyBones.Hips).velocity}");
 
 Hold(0, 1);
 level.Run(1.5f);

@@ -28,11 +28,6 @@ public class JobTests
         level.Frame();
     }
 
-    internal static Rigidbody Bone(Level level, HumanBodyBones bone)
-    {
-        return level.anim.GetBoneTransform(bone).GetComponent<Rigidbody>();
-    }
-
     [Fact]
     public void Walk_turns_the_player_toward_the_keys_and_moves_him_by_root_motion()
     {
@@ -71,8 +66,8 @@ public class JobTests
         Assert.True(level.player.Dead);
         Assert.False(level.anim.enabled);
         Assert.False(level.body.enabled);
-        Assert.False(Bone(level, HumanBodyBones.Hips).isKinematic);
-        Near(new Vector3(0, 0, Level.walkRate * level.player.extraRagdollForce), Bone(level, HumanBodyBones.Hips).velocity);
+        Assert.False(level.Bone(HumanBodyBones.Hips).isKinematic);
+        Near(new Vector3(0, 0, Level.walkRate * level.player.extraRagdollForce), level.Bone(HumanBodyBones.Hips).velocity);
         Assert.Equal("Don't try to wrestle a car", level.screenText.text);
         Assert.Equal(1f, level.screenText.color.a);
         Assert.Equal(deaths + 1, settingsManager.deathCount);
@@ -104,7 +99,7 @@ public class JobTests
         Near(new Vector3(-4, 0.5f, 4), level.crates[0].transform.position);
         Assert.True(level.crates[0].isKinematic);
         Assert.True(level.carZone.enabled);
-        Rigidbody hips = Bone(level, HumanBodyBones.Hips);
+        Rigidbody hips = level.Bone(HumanBodyBones.Hips);
         Assert.True(hips.isKinematic);
         Assert.False(hips.detectCollisions);
         Assert.Equal(0f, level.transposer.m_ZDamping);
@@ -152,7 +147,7 @@ public class JobTests
         Assert.NotNull(hips.GetComponent<BoxCollider>());
         Assert.Null(hips.GetComponent<CharacterJoint>());
         CharacterJoint knee = level.anim.GetBoneTransform(HumanBodyBones.LeftLowerLeg).GetComponent<CharacterJoint>();
-        Assert.Same(Bone(level, HumanBodyBones.LeftUpperLeg), knee.connectedBody);
+        Assert.Same(level.Bone(HumanBodyBones.LeftUpperLeg), knee.connectedBody);
         Assert.NotNull(level.anim.GetBoneTransform(HumanBodyBones.Head).GetComponent<SphereCollider>());
         Assert.Equal(10, level.player.GetComponentsInChildren<CharacterJoint>().Length);
         Assert.False(level.player.GetComponent<Rigidbody>().isKinematic);

@@ -52,7 +52,7 @@ public class RuleTests
         Level level = Start();
         Physics.Contact(level.body, level.water);
         Assert.Equal("Tampering with a public water system is a federal offense", level.screenText.text);
-        Near(level.water.transform.forward * 75f / 3.125f, Bone(level, HumanBodyBones.Hips).velocity);
+        Near(level.water.transform.forward * 75f / 3.125f, level.Bone(HumanBodyBones.Hips).velocity);
     }
 
     [Fact]
