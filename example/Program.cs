@@ -68,10 +68,14 @@ void Dies(Func<string> what)
 
 string Positions() => $"car {level.car.transform.position}, cyclist {level.cyclist.transform.position}, crate {level.crates[0].transform.position}; bone collisions {BoneCollisions()}";
 
+string FireState() => level.fire.fireParticleSystem.isPlaying ? "burning" : "out";
+
+string DecalState() => level.decal ? "present" : "gone";
+
 string BoneCollisions() => level.Bone(HumanBodyBones.Hips).detectCollisions ? "on" : "off";
 
 level.Run(0.5f);
-Report($"level loaded: a ragdoll on each skeleton ({level.player.GetComponentsInChildren<CharacterJoint>().Length} joints on the player), decal {(level.decal ? "present" : "gone")}, fire {(level.fire.fireParticleSystem.isPlaying ? "burning" : "out")}");
+Report($"level loaded: a ragdoll on each skeleton ({level.player.GetComponentsInChildren<CharacterJoint>().Length} joints on the player), decal {DecalState()}, fire {FireState()}");
 
 Hold(-1, 0);
 level.Run(0.4f);
@@ -80,7 +84,7 @@ Dies(() => "walked off the road");
 
 level.hose.Play();
 Physics.ParticleHit(level.hose, level.fire.GetComponent<Collider>());
-Console.WriteLine($"the hose's particles hit the fire: fire {(level.fire.fireParticleSystem.isPlaying ? "burning" : "out")}");
+Console.WriteLine($"the hose's particles hit the fire: fire {FireState()}");
 
 Hold(1, 0);
 Dies(() => $"walked into the hydrant: hips pushed away at {level.Bone(HumanBodyBones.Hips).velocity}");
@@ -121,4 +125,4 @@ Report("reached the goal");
 level.Run(1.5f);
 Report("after the goal the input eases to zero");
 level.Run(2f);
-Report($"the end: decal {(level.decal ? "present" : "gone")}, fire {(level.fire.fireParticleSystem.isPlaying ? "burning" : "out")}");
+Report($"the end: decal {DecalState()}, fire {FireState()}");

@@ -35,14 +35,9 @@ namespace UnityEngine.Rendering.PostProcessing
 
     public class ParameterOverride<T>
     {
-        public bool overrideState;
         public T value;
 
-        public void Override(T x)
-        {
-            overrideState = true;
-            value = x;
-        }
+        public void Override(T x) { value = x; }
     }
 
     public sealed class FloatParameter : ParameterOverride<float> { }
