@@ -111,6 +111,7 @@ public class bicycleGuy : reloadableObject
         index = 0;
         dead = false;
         GetComponent<AudioSource>().Stop();
+        anim.enabled = true;
         // Bones return to their saved pose first, then all bodies are frozen, and then the same
         // dynamic set as in Start is restored.
         for (int i = 0; i < joints.Count; i++)
@@ -143,11 +144,17 @@ public class bicycleGuy : reloadableObject
         {
             for (int i = 0; i < wayPoints.Length-1; i++)
             {
-                Gizmos.DrawSphere(transform.TransformPoint(wayPoints[i]), 0.2f);
-                Gizmos.DrawLine(transform.TransformPoint(wayPoints[i]), transform.TransformPoint(wayPoints[i+1]));
+                Gizmos.DrawSphere(gizmoPoint(wayPoints[i]), 0.2f);
+                Gizmos.DrawLine(gizmoPoint(wayPoints[i]), gizmoPoint(wayPoints[i+1]));
             }
-            Gizmos.DrawSphere(transform.TransformPoint(wayPoints[wayPoints.Length-1]), 0.2f);
+            Gizmos.DrawSphere(gizmoPoint(wayPoints[wayPoints.Length-1]), 0.2f);
         }
+    }
+
+    // In play mode Start has already turned the waypoints into world positions.
+    private Vector3 gizmoPoint(Vector3 point)
+    {
+        return Application.isPlaying ? point : transform.TransformPoint(point);
     }
 
     /// <summary>

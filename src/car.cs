@@ -55,7 +55,9 @@ public class car : reloadableObject
     private void OnDrawGizmos()
     {
         Gizmos.color = Color.blue;
-        Gizmos.DrawLine(transform.position, transform.TransformPoint(targetPos));
-        Gizmos.DrawSphere(transform.TransformPoint(targetPos), 0.2f);
+        // In play mode Start has already turned targetPos into a world position.
+        Vector3 target = Application.isPlaying ? targetPos : transform.TransformPoint(targetPos);
+        Gizmos.DrawLine(transform.position, target);
+        Gizmos.DrawSphere(target, 0.2f);
     }
 }

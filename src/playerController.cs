@@ -187,7 +187,7 @@ public class playerController : MonoBehaviour
 	{
 		if(Input.GetKeyDown(KeyCode.Space) && dead==true)
 		{
-            if(blurObject)
+            if(blurObject && Time.time>=deathTime+0.65f)
             {
                 blurObject.endBlur();
             }
@@ -432,7 +432,10 @@ public class playerController : MonoBehaviour
             Destroy(other.gameObject);
             godMode=true;
             victory=true;
-            blurObject.startBlur();
+            if(blurObject)
+            {
+                blurObject.startBlur();
+            }
             fadeToBlack.screenFader.FadeIn();
         }     
     }

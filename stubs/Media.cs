@@ -161,6 +161,12 @@ namespace UnityEngine
         public static Camera main { get { return PlayerLoop.Live<Camera>().Find(c => c.enabled && c.tag == "MainCamera"); } }
     }
 
+    /// <summary>The stand-in has no editor: the scripts only ever run in play mode.</summary>
+    public static class Application
+    {
+        public static bool isPlaying { get { return true; } }
+    }
+
     /// <summary>Gizmos are editor drawings: nothing is drawn.</summary>
     public static class Gizmos
     {

@@ -77,6 +77,16 @@ public class JobTests
     }
 
     [Fact]
+    public void Win_without_a_blur_object_still_fades_to_black()
+    {
+        Level level = Start();
+        level.player.blurObject = null;
+        Physics.Contact(level.body, level.goal);
+        level.Run(2.1f);
+        Assert.Equal(Color.black, level.screenFade.color);
+    }
+
+    [Fact]
     public void Restart_puts_the_level_back_then_turns_bone_collisions_and_camera_damping_on()
     {
         Level level = Start();
@@ -206,6 +216,7 @@ public class JobTests
         Near(start, level.cyclist.transform.position);
         Near(hipsStart, hips.position);
         Assert.True(level.cyclist.GetComponent<Collider>().enabled);
+        Assert.True(level.cyclist.GetComponent<Animator>().enabled);
         Assert.True(level.cyclistZone.enabled);
         Assert.False(level.cyclist.GetComponent<AudioSource>().isPlaying);
     }
