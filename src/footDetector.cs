@@ -30,15 +30,15 @@ public class footDetector : MonoBehaviour
         {
             leg=leftLeg;
         }
-        int SoundMask;
-            int PostFXMask;
+        int PostFXMask;
+            int DefaultMask;
         int GroundMask;
 
         RaycastHit rh;
-        SoundMask = 1 << LayerMask.NameToLayer("postfX");
-            PostFXMask=1<<LayerMask.NameToLayer("Default");
+        PostFXMask = 1 << LayerMask.NameToLayer("postfX");
+            DefaultMask=1<<LayerMask.NameToLayer("Default");
             GroundMask=1<<LayerMask.NameToLayer("ground");
-        int layerMask = SoundMask|PostFXMask|GroundMask;
+        int layerMask = PostFXMask|DefaultMask|GroundMask;
         // Casts straight down from the lower-leg rigidbody, so the distance is measured from the
         // shin, not the sole.
         Ray ray=new Ray(leg.position,Vector3.down);
