@@ -88,20 +88,20 @@ public class playerController : MonoBehaviour
 		List<Rigidbody> allRigidbodies=new List<Rigidbody>();
 		allLevelRigidbodies=new List<BasicResetObject>();
 
-		List<Rigidbody> forbodies=new List<Rigidbody>();
+		List<Rigidbody> ragdollBodies=new List<Rigidbody>();
 		allRigidbodies.AddRange(FindObjectsOfType(typeof(Rigidbody)) as Rigidbody[]);
 
 		for(int i=0;i<allRigidbodies.Count;i++)
 		{
 			if(allRigidbodies[i].gameObject.layer==LayerMask.NameToLayer("ragdoll"))
 			{
-				forbodies.Add(allRigidbodies[i]);
+				ragdollBodies.Add(allRigidbodies[i]);
 			}
 		}
 
-		for(int i=0;i<forbodies.Count;i++)
+		for(int i=0;i<ragdollBodies.Count;i++)
 		{
-			allRigidbodies.Remove(forbodies[i]);
+			allRigidbodies.Remove(ragdollBodies[i]);
 		}
 
 		for(int i=0;i<allRigidbodies.Count;i++)
