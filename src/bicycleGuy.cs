@@ -39,8 +39,7 @@ public class bicycleGuy : reloadableObject
             // The root body is skipped, so only child bones get a saved start pose for Restart.
             if (b.gameObject != gameObject)
             {
-                playerController.BasicResetObject obj = new playerController.BasicResetObject(b.transform.position, b, b.transform.rotation);
-                joints.Add(obj);
+                joints.Add(new playerController.BasicResetObject(b.transform.position, b, b.transform.rotation));
             }
         }
 

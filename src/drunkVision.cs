@@ -89,8 +89,7 @@ public class drunkVision : MonoBehaviour
     {
         // The effect starts off at focus 3, and the first episode waits for the first drawn
         // interval.
-        float f = 3;
-        volume.sharedProfile.GetSetting<DepthOfField>().focusDistance.Override(f);
+        volume.sharedProfile.GetSetting<DepthOfField>().focusDistance.Override(3);
         volume.sharedProfile.GetSetting<DepthOfField>().enabled.Override(false);
         interval = Random.Range(minInterval, maxInterval);
     }

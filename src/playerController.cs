@@ -106,8 +106,7 @@ public class playerController : MonoBehaviour
 
 		for(int i=0;i<allRigidbodies.Count;i++)
 		{
-			BasicResetObject bso=new BasicResetObject(allRigidbodies[i].transform.position,allRigidbodies[i],allRigidbodies[i].transform.rotation);
-			allLevelRigidbodies.Add(bso);
+			allLevelRigidbodies.Add(new BasicResetObject(allRigidbodies[i].transform.position,allRigidbodies[i],allRigidbodies[i].transform.rotation));
 		}
 
 	}
@@ -265,16 +264,6 @@ public class playerController : MonoBehaviour
 		anim.SetFloat("Forward",transform.InverseTransformDirection(move).z * 100f, 0f, Time.deltaTime);
 
 
-		Vector3 playerVelocity = cam.transform.forward;
-		playerVelocity.Scale(new Vector3(1f, 0f, 1f));
-
-		Vector3 testVelocity = cam.transform.right;
-
-		float hInput = Input.GetAxisRaw("Horizontal");
-		float vInput = Input.GetAxisRaw("Vertical");
-
-		(playerVelocity * vInput + testVelocity * hInput).Normalize();
-
 		// The signed angle from facing to input direction, in degrees, positive for a right turn
 		// around world up.
 		float turnValue = Vector3.SignedAngle(transform.forward, rotationDir, Vector3.up);
@@ -424,7 +413,7 @@ public class playerController : MonoBehaviour
                 soundEngine.soundMaster.playClipAt(transform.position,null,"segway");
             }
             enableRagdoll("water");
-            (anim.GetBoneTransform(HumanBodyBones.Hips).GetComponent<Rigidbody>()).AddForce(other.transform.forward.normalized*75,ForceMode.Impulse);
+            anim.GetBoneTransform(HumanBodyBones.Hips).GetComponent<Rigidbody>().AddForce(other.transform.forward.normalized*75,ForceMode.Impulse);
         }  
         else if(other.tag=="victory")
         {
