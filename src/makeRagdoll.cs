@@ -35,8 +35,8 @@ public class makeRagdoll : MonoBehaviour
         	// The hips are the root body: both thighs and the spine connect to it, and it has no
         	// joint of its own.
         	hip.AddComponent<Rigidbody>();
-        	// Masses add up to 25: hips 3.125 + spine 3.125 + four leg parts at 1.875 (7.5) + head
-        	// 1.25 + four arm parts at 1.25 (5) + ... the sum gives the relative weight between
+        	// Masses add up to 20: hips 3.125 + spine 3.125 + four leg parts at 1.875 (7.5) + head
+        	// 1.25 + four arm parts at 1.25 (5); the sum gives the relative weight between
         	// limbs.
         	hip.GetComponent<Rigidbody>().mass = 3.125f;
         	hip.AddComponent<BoxCollider>();
